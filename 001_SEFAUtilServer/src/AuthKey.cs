@@ -202,6 +202,7 @@ namespace SEFAUtilServer
                 APKey = null;
                 CommunityRegistered = false;
                 Registered = false;
+                RegistrationErrorMessage = err;
             }
         }
 

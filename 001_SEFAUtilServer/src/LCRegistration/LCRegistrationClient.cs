@@ -6,18 +6,6 @@ namespace SEFAUtilServer.LCRegistration {
         public LCRegistrationClient() {
         }
         
-        public LCRegistrationClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
-        }
-        
-        public LCRegistrationClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
-        }
-        
-        public LCRegistrationClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
-        }
-        
         public LCRegistrationClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
                 base(binding, remoteAddress) {
         }
