@@ -12,7 +12,7 @@ namespace SEFAUtilServer
     /// Service contract for the local endpoint. The namespace and operation signatures must match
     /// the service exactly, or calls fail.
     /// </summary>
-    [ServiceContractAttribute(Namespace = "http://SefautilServer.syvovo.com")]
+    [ServiceContractAttribute(Namespace = "http://SefautilServer.example")]
     public interface UCUserEndpointContract
     {
         /// <summary>
