@@ -24,30 +24,32 @@ namespace SEFAUtilServer
     {
         private static NLog.Logger logger = LogManager.GetCurrentClassLogger();
         private readonly UCBotHost host;
+        private readonly PresenceHelper presenceHelper;
 
         public UCUserEndpointService(UCBotHost host)
         {
             this.host = host;
+            presenceHelper = new PresenceHelper(host.BotEndpoint);
         }
 
         public Task<UCNote> GetNote(string sipAddress, string server = null)
         {
-            return ForUser<UCNote>(sipAddress, server, userEndpoint => throw new NotImplementedException());
+            return ForUser<UCNote>(sipAddress, server, userEndpoint => presenceHelper.GetNote(userEndpoint));
         }
 
         public Task SetNote(string SipAddress, string Note, string server = null)
         {
-            return ForUser(SipAddress, server, userEndpoint => throw new NotImplementedException());
+            return ForUser(SipAddress, server, userEndpoint => presenceHelper.SetNote(userEndpoint, Note));
         }
 
         public Task<UCPresence> GetPresence(string sipAddress, string server = null)
         {
-            return ForUser<UCPresence>(sipAddress, server, userEndpoint => throw new NotImplementedException());
+            return ForUser<UCPresence>(sipAddress, server, userEndpoint => presenceHelper.GetPresence(userEndpoint));
         }
 
         public Task SetPresence(string SipAddress, PresenceType presence, string server = null)
         {
-            return ForUser(SipAddress, server, userEndpoint => throw new NotImplementedException());
+            return ForUser(SipAddress, server, userEndpoint => presenceHelper.SetPresence(userEndpoint, presence));
         }
 
         public Task<UCRouting> GetCsUserForwarding(string SipAddress, string server = null)
