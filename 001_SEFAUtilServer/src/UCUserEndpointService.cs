@@ -25,11 +25,13 @@ namespace SEFAUtilServer
         private static NLog.Logger logger = LogManager.GetCurrentClassLogger();
         private readonly UCBotHost host;
         private readonly PresenceHelper presenceHelper;
+        private readonly RoutingHelper routingHelper;
 
         public UCUserEndpointService(UCBotHost host)
         {
             this.host = host;
             presenceHelper = new PresenceHelper(host.BotEndpoint);
+            routingHelper = new RoutingHelper(host.BotEndpoint);
         }
 
         public Task<UCNote> GetNote(string sipAddress, string server = null)
@@ -54,47 +56,47 @@ namespace SEFAUtilServer
 
         public Task<UCRouting> GetCsUserForwarding(string SipAddress, string server = null)
         {
-            return ForUser<UCRouting>(SipAddress, server, userEndpoint => throw new NotImplementedException());
+            return ForUser<UCRouting>(SipAddress, server, userEndpoint => routingHelper.GetRouting(userEndpoint));
         }
 
         public Task<UCForwarding> GetUserForwardingV2(string SipAddress, string server = null)
         {
-            return ForUser<UCForwarding>(SipAddress, server, userEndpoint => throw new NotImplementedException());
+            return ForUser<UCForwarding>(SipAddress, server, userEndpoint => routingHelper.GetForwarding(userEndpoint));
         }
 
         public Task SetUserForwarding_DisableForward(string sipAddress, int? unansweredCallWaitTime, UnansweredCallsAction unansweredCallsAction, string unansweredCallsToOther, string server = null)
         {
-            return ForUser(sipAddress, server, userEndpoint => throw new NotImplementedException());
+            return ForUser(sipAddress, server, userEndpoint => routingHelper.DisableForward(userEndpoint, unansweredCallWaitTime, unansweredCallsAction, unansweredCallsToOther));
         }
 
         public Task SetUserForwarding_EnableForward(string sipAddress, FwdDestinationType fwdDestType, string otherDestination, string[] setDelegates, string server = null)
         {
-            return ForUser(sipAddress, server, userEndpoint => throw new NotImplementedException());
+            return ForUser(sipAddress, server, userEndpoint => routingHelper.EnableForward(userEndpoint, fwdDestType, otherDestination, setDelegates));
         }
 
         public Task SetUserForwarding_EnableSimRing(string sipAddress, SimRingDestinationType simRingDestType, string otherDestination, int? unansweredCallWaitTime, UnansweredCallsAction unansweredCallsAction, string unansweredCallsToOther, int? delegateTeamDelayRingTime, string[] setDelegates, string[] setTeamMembers, string server = null)
         {
-            return ForUser(sipAddress, server, userEndpoint => throw new NotImplementedException());
+            return ForUser(sipAddress, server, userEndpoint => routingHelper.EnableSimRing(userEndpoint, simRingDestType, otherDestination, unansweredCallWaitTime, unansweredCallsAction, unansweredCallsToOther, delegateTeamDelayRingTime, setDelegates, setTeamMembers));
         }
 
         public Task<UCUserDelegates> GetUserDelegates(string sipAddress, string server = null)
         {
-            return ForUser<UCUserDelegates>(sipAddress, server, userEndpoint => throw new NotImplementedException());
+            return ForUser<UCUserDelegates>(sipAddress, server, userEndpoint => routingHelper.GetDelegates(userEndpoint));
         }
 
         public Task SetUserDelegates(string sipAddress, string[] addMembers, string[] removeMembers, bool clearMembers, int? delayRingTime, string server = null)
         {
-            return ForUser(sipAddress, server, userEndpoint => throw new NotImplementedException());
+            return ForUser(sipAddress, server, userEndpoint => routingHelper.SetDelegateMembers(userEndpoint, addMembers, removeMembers, clearMembers, delayRingTime));
         }
 
         public Task<UCUserTeamMembers> GetUserTeamMembers(string sipAddress, string server = null)
         {
-            return ForUser<UCUserTeamMembers>(sipAddress, server, userEndpoint => throw new NotImplementedException());
+            return ForUser<UCUserTeamMembers>(sipAddress, server, userEndpoint => routingHelper.GetTeamMembers(userEndpoint));
         }
 
         public Task SetUserTeamMembers(string sipAddress, string[] addMembers, string[] removeMembers, bool clearMembers, int? delayRingTime, string server = null)
         {
-            return ForUser(sipAddress, server, userEndpoint => throw new NotImplementedException());
+            return ForUser(sipAddress, server, userEndpoint => routingHelper.SetTeamMembers(userEndpoint, addMembers, removeMembers, clearMembers, delayRingTime));
         }
 
         public Task SetUserContactList(string sipAddress, string[] contactsToAddRemove, string[] addToGroups, string[] removeFromGroups, bool addToFavorites = false, bool addToOtherContacts = false, bool removeFromFavorites = false, bool removeFromOtherContacts = false, bool removeFromAllGroups = false, string server = null)
