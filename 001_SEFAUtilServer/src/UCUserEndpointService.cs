@@ -26,12 +26,14 @@ namespace SEFAUtilServer
         private readonly UCBotHost host;
         private readonly PresenceHelper presenceHelper;
         private readonly RoutingHelper routingHelper;
+        private readonly ContactListHelper contactListHelper;
 
         public UCUserEndpointService(UCBotHost host)
         {
             this.host = host;
             presenceHelper = new PresenceHelper(host.BotEndpoint);
             routingHelper = new RoutingHelper(host.BotEndpoint);
+            contactListHelper = new ContactListHelper(host.BotEndpoint, AppConfigSettings.GetAppConfigSettings());
         }
 
         public Task<UCNote> GetNote(string sipAddress, string server = null)
@@ -101,7 +103,7 @@ namespace SEFAUtilServer
 
         public Task SetUserContactList(string sipAddress, string[] contactsToAddRemove, string[] addToGroups, string[] removeFromGroups, bool addToFavorites = false, bool addToOtherContacts = false, bool removeFromFavorites = false, bool removeFromOtherContacts = false, bool removeFromAllGroups = false, string server = null)
         {
-            return ForUser(sipAddress, server, userEndpoint => throw new NotImplementedException());
+            return ForUser(sipAddress, server, userEndpoint => contactListHelper.SetContactList(userEndpoint, contactsToAddRemove, addToGroups, removeFromGroups, addToFavorites, addToOtherContacts, removeFromFavorites, removeFromOtherContacts, removeFromAllGroups));
         }
 
         public RegistrationKeyInfo RegisterSefautilServer(string name, string emailAddress, string phoneNumber, ImplementationType implementationType)
