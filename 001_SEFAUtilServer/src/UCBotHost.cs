@@ -78,6 +78,7 @@ namespace SEFAUtilServer
             var builder = WebApplication.CreateBuilder();
             builder.WebHost.UseUrls(address.GetLeftPart(UriPartial.Authority));
             builder.Services.AddSoapCore();
+            builder.Services.AddSoapMessageInspector(new NilParameterInspector());
             builder.Services.AddSingleton(this);
             builder.Services.AddSingleton<UCUserEndpointService>();
             var app = builder.Build();

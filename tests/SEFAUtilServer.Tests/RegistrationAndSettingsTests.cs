@@ -56,7 +56,7 @@ namespace SEFAUtilServer.Tests
         [Fact]
         public async Task UserOperation_NotRegistered_FaultsWithRegistrationMessage()
         {
-            var fault = await Assert.ThrowsAsync<FaultException<UserEndpointNotCreatedError>>(() => fixture.CreateClient().GetPresence("sip:alice@example.com"));
+            var fault = await Assert.ThrowsAsync<FaultException<UserEndpointNotCreatedError>>(() => fixture.CreateClient().SetUserContactList("sip:alice@example.com", new[] { "sip:bob@example.com" }, new[] { "Team" }, null));
 
             Assert.Equal(NotRegistered, fault.Detail.Message);
             Assert.Equal("sip:alice@example.com", fault.Detail.SipAddress);
