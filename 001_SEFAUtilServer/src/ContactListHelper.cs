@@ -22,7 +22,6 @@ namespace SEFAUtilServer
     {
         const string favoritesGroup = "Favorites";
         const string otherContactsGroup = "~";
-        static readonly TimeSpan notificationTimeout = TimeSpan.FromSeconds(30);
         static NLog.Logger logger = LogManager.GetCurrentClassLogger();
         readonly IMBotHelper notifier;
         readonly AppConfigSettings appConfigSettings;
@@ -71,14 +70,14 @@ namespace SEFAUtilServer
             try
             {
                 await services.SubscribeAsync();
-                await WaitForNotification(notified, user);
+                await UcBotHostHelper.WaitForNotification(notified, user);
 
                 var addNames = Named(addToGroups, addToFavorites, addToOtherContacts);
                 foreach(var name in addNames.Where(n => !groups.Values.Any(g => g.Name == n)))
                 {
                     LoggingHelpers.LogToNLog(LogLevel.Trace, logger, "        Creating group {0} for {1}", new object[] { name, user });
                     await services.AddGroupAsync(name, null);
-                    await WaitForNotification(notified, user);
+                    await UcBotHostHelper.WaitForNotification(notified, user);
                 }
                 var addIds = addNames.Select(n => groups.Values.First(g => g.Name == n).GroupId).ToList();
                 var removeIds = new List<int>();
@@ -147,14 +146,6 @@ namespace SEFAUtilServer
                 names.Add(otherContactsGroup);
             }
             return names.Distinct().ToList();
-        }
-
-        static async Task WaitForNotification(AsyncAutoResetEventWithTimeout notified, string user)
-        {
-            if(!await notified.WaitAsync(notificationTimeout))
-            {
-                throw new TimeoutException("No contact list notification arrived for " + user);
-            }
         }
     }
 }

@@ -26,7 +26,6 @@ namespace SEFAUtilServer
         static readonly XNamespace stateNs = "http://schemas.microsoft.com/2006/09/sip/state";
         static readonly XNamespace noteNs = "http://schemas.microsoft.com/2006/09/sip/note";
         static readonly XNamespace xsi = "http://www.w3.org/2001/XMLSchema-instance";
-        static readonly TimeSpan notificationTimeout = TimeSpan.FromSeconds(30);
 
         /// <summary>
         /// The availability number and activity token that a client publishes for each state.
@@ -130,10 +129,7 @@ namespace SEFAUtilServer
             try
             {
                 await userEndpoint.LocalOwnerPresence.SubscribeAsync();
-                if(!await notified.WaitAsync(notificationTimeout))
-                {
-                    throw new TimeoutException("No presence notification arrived for " + userEndpoint.EndpointUri);
-                }
+                await UcBotHostHelper.WaitForNotification(notified, userEndpoint.EndpointUri);
                 return categories;
             }
             finally

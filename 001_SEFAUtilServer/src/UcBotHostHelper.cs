@@ -5,6 +5,7 @@ using Microsoft.Rtc.Signaling;
 
 using NLog;
 
+using System;
 using System.ServiceModel;
 using System.Threading.Tasks;
 
@@ -16,6 +17,7 @@ namespace SEFAUtilServer
     internal static class UcBotHostHelper
     {
         private static NLog.Logger logger = LogManager.GetCurrentClassLogger();
+        private static readonly TimeSpan notificationTimeout = TimeSpan.FromSeconds(30);
 
         /// <summary>
         /// Returns the domain of a SIP address: "sip:bot@example.com" gives "example.com".
@@ -53,6 +55,17 @@ namespace SEFAUtilServer
         internal static FaultException<T> Fault<T>(string sipAddress, string message) where T : UCUserEndpointFaultBase, new()
         {
             return new FaultException<T>(new T { SipAddress = sipAddress, Message = message }, message);
+        }
+
+        /// <summary>
+        /// Waits for the notification that a subscription or a change of the user's data brings.
+        /// </summary>
+        internal static async Task WaitForNotification(AsyncAutoResetEventWithTimeout notified, string sipAddress)
+        {
+            if(!await notified.WaitAsync(notificationTimeout))
+            {
+                throw new TimeoutException("No notification arrived for " + sipAddress);
+            }
         }
     }
 }

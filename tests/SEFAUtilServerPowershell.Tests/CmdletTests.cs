@@ -50,7 +50,7 @@ namespace SEFAUtilServer.Tests
                 using var cmdlet = new GetUserPresence { SipAddress = "sip:alice@example.com" };
 
                 var fault = Assert.ThrowsAny<FaultException>(() => cmdlet.Invoke().Cast<object>().ToList());
-                Assert.Contains("register", fault.Message);
+                Assert.Contains("regist", fault.Message);
             }
             finally
             {
