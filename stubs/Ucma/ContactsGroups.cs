@@ -11,45 +11,37 @@ namespace Microsoft.Rtc.Collaboration.ContactsGroups
 {
     public class Group
     {
-        internal Group(int groupId, string name, string groupData)
+        internal Group(int groupId, string name)
         {
             GroupId = groupId;
             Name = name;
-            GroupData = groupData;
         }
 
         public int GroupId { get; }
 
         public string Name { get; }
-
-        public string GroupData { get; }
     }
 
     public class Contact
     {
-        internal Contact(string uri, string name, int[] groupIds)
+        internal Contact(string uri, int[] groupIds)
         {
             Uri = uri;
-            Name = name;
             GroupIds = groupIds ?? new int[0];
         }
 
         public string Uri { get; }
 
-        public string Name { get; set; }
-
         public int[] GroupIds { get; set; }
 
         internal Contact Copy()
         {
-            return new Contact(Uri, Name, GroupIds.ToArray());
+            return new Contact(Uri, GroupIds.ToArray());
         }
     }
 
     public class ContactAddOptions
     {
-        public string ContactName { get; set; }
-
         public int[] GroupIds { get; set; }
     }
 
@@ -113,30 +105,13 @@ namespace Microsoft.Rtc.Collaboration.ContactsGroups
                 {
                     throw new FailureResponseException(409, "The group already exists: " + groupName);
                 }
-                var group = new Group(owner.NextGroupId++, groupName, groupData);
+                var group = new Group(owner.NextGroupId++, groupName);
                 owner.Groups.Add(group);
                 return new ContactGroupNotificationEventArgs(new[] { Item(group, PublishOperation.Add) }, noContacts);
             }, userCallback, state);
         }
 
         public void EndAddGroup(IAsyncResult result)
-        {
-            Apm.End(result);
-        }
-
-        public IAsyncResult BeginDeleteGroup(int groupId, AsyncCallback userCallback, object state)
-        {
-            return Change(owner =>
-            {
-                var group = owner.Groups.FirstOrDefault(g => g.GroupId == groupId) ?? throw new FailureResponseException(404, "No such group.");
-                owner.Groups.Remove(group);
-                var touched = owner.Contacts.Where(c => c.GroupIds.Contains(groupId)).ToList();
-                touched.ForEach(c => c.GroupIds = c.GroupIds.Where(id => id != groupId).ToArray());
-                return new ContactGroupNotificationEventArgs(new[] { Item(group, PublishOperation.Delete) }, touched.Select(c => Item(c, PublishOperation.Update)));
-            }, userCallback, state);
-        }
-
-        public void EndDeleteGroup(IAsyncResult result)
         {
             Apm.End(result);
         }
@@ -149,7 +124,7 @@ namespace Microsoft.Rtc.Collaboration.ContactsGroups
                 {
                     throw new FailureResponseException(409, "The contact already exists: " + contactUri);
                 }
-                var contact = new Contact(contactUri, options.ContactName, options.GroupIds?.ToArray());
+                var contact = new Contact(contactUri, options.GroupIds?.ToArray());
                 owner.Contacts.Add(contact);
                 return new ContactGroupNotificationEventArgs(noGroups, new[] { Item(contact, PublishOperation.Add) });
             }, userCallback, state);
