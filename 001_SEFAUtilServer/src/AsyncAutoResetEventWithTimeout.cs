@@ -45,8 +45,8 @@ namespace SEFAUtilServer
 
             lock (waiters)
             {
-                waiters.Remove(tcs);
-                return false;
+                // When Set has already taken this waiter from the list, the signal is its own.
+                return !waiters.Remove(tcs);
             }
         }
 

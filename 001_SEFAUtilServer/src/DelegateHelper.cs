@@ -108,7 +108,8 @@ namespace SEFAUtilServer
                 }
                 catch(FailureResponseException frex)
                 {
-                    if(frex.ResponseData.ResponseCode != 409)
+                    // A conflict on the last try is an error too: the delegate set was not changed.
+                    if(frex.ResponseData.ResponseCode != 409 || i == 1)
                     {
                         LoggingHelpers.LogToNLog(LogLevel.Error, logger, frex, "Error executing setDelegates Sip Request");
                         throw;

@@ -53,7 +53,7 @@ namespace SEFAUtilServer
         private SecurityControlEngine()
         {
             logger.Debug("Initializing security engine.");
-            // This empty list is replaced by the result of the load below.
+            // This empty list is replaced by the result of the load below, unless the file holds no list.
             SSPermissions = ImmutableList.Create<SSAdminPermissions>();
             LoadPermissionsFromTextFile();
         }
@@ -117,9 +117,9 @@ namespace SEFAUtilServer
                 }
 
                 var users = JsonConvert.DeserializeObject<List<SSAdminPermissions>>(jsonText);
-                // If the file deserializes to null, SSPermissions becomes null. GetAdminPerms then
+                // If the file deserializes to null, SSPermissions stays empty. GetAdminPerms then
                 // finds no admin, so only the same-user rule can grant permission.
-                SSPermissions = users?.ToImmutableList();
+                SSPermissions = users?.ToImmutableList() ?? SSPermissions;
             }
             catch (Exception e)
             {

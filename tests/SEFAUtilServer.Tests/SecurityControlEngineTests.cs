@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+
 using Xunit;
 
 namespace SEFAUtilServer.Tests
@@ -20,6 +25,20 @@ namespace SEFAUtilServer.Tests
         public void CheckPermissions(string admin, string user, SSOperations operation, bool allowed)
         {
             Assert.Equal(allowed, SecurityControlEngine.Current.CheckPermissions(admin, user, operation));
+        }
+
+        [Fact]
+        public void AddTestAdmins_AfterAnEmptyPermissionsFile_GrantsTheAddedAdmin()
+        {
+            string emptyFile = Path.GetTempFileName();
+            var engine = (SecurityControlEngine)Activator.CreateInstance(typeof(SecurityControlEngine), true);
+            typeof(SecurityControlEngine).GetField("filename", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(engine, emptyFile);
+            typeof(SecurityControlEngine).GetMethod("LoadPermissionsFromTextFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(engine, null);
+            File.Delete(emptyFile);
+
+            engine.AddTestAdmins(new List<SSAdminPermissions> { new SSAdminPermissions { Admin = "sip:tester@example.com" } });
+
+            Assert.True(engine.CheckPermissions("sip:tester@example.com", "sip:alice@example.com", SSOperations.SetNote));
         }
     }
 }
