@@ -4,6 +4,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Management.Automation;
+using System.Management.Automation.Runspaces;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
@@ -42,11 +44,9 @@ namespace SEFAUtilServer.Tests
         [Fact]
         public void GetCsUserPresence_AgainstTheStartedServer_ReportsTheRegistrationFault()
         {
-            string serverDll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../001_SEFAUtilServer/bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0/SEFAUtilServer.dll"));
-            using var server = Process.Start(new ProcessStartInfo("dotnet", $"\"{serverDll}\"") { WorkingDirectory = Path.GetDirectoryName(serverDll), RedirectStandardOutput = true });
+            using var server = StartServer();
             try
             {
-                WaitForServer();
                 using var cmdlet = new GetUserPresence { SipAddress = "sip:alice@example.com" };
 
                 var fault = Assert.ThrowsAny<FaultException>(() => cmdlet.Invoke().Cast<object>().ToList());
@@ -56,6 +56,38 @@ namespace SEFAUtilServer.Tests
             {
                 server.Kill();
             }
+        }
+
+        [Fact]
+        public void SetCsUserContactList_ContactsPipedByPropertyName_ReachTheStartedServer()
+        {
+            using var server = StartServer();
+            try
+            {
+                var session = InitialSessionState.Create();
+                session.Commands.Add(new SessionStateCmdletEntry("Set-CsUserContactList", typeof(CsAddContactToGroup), null));
+                using var powershell = PowerShell.Create(session);
+                var record = new PSObject();
+                record.Properties.Add(new PSNoteProperty("SipAddress", "sip:alice@example.com"));
+                record.Properties.Add(new PSNoteProperty("ContactsSipAddress", new[] { "sip:bob@example.com" }));
+                record.Properties.Add(new PSNoteProperty("AddToFavoritesGroup", true));
+
+                var error = Assert.ThrowsAny<CmdletInvocationException>(() => powershell.AddCommand("Set-CsUserContactList").Invoke(new[] { record }));
+                Assert.IsAssignableFrom<FaultException>(error.InnerException);
+                Assert.Contains("regist", error.InnerException.Message);
+            }
+            finally
+            {
+                server.Kill();
+            }
+        }
+
+        private static Process StartServer()
+        {
+            string serverDll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../001_SEFAUtilServer/bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0/SEFAUtilServer.dll"));
+            var server = Process.Start(new ProcessStartInfo("dotnet", $"\"{serverDll}\"") { WorkingDirectory = Path.GetDirectoryName(serverDll), RedirectStandardOutput = true });
+            WaitForServer();
+            return server;
         }
 
         private static void WaitForServer()

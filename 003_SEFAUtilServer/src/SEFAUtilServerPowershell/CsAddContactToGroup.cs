@@ -49,13 +49,11 @@ namespace SEFAUtilServer.SEFAUtilServerPowershell
         public SwitchParameter RemoveFromAllGroups { get; set; }
 
         /// <summary>
-        /// Validates the arguments once, before any pipeline record is processed, so a bad call
+        /// Validates the arguments of each pipeline record once they are bound, so a bad call
         /// fails without contacting the service.
         /// </summary>
-        protected override void BeginProcessing()
+        private void ValidateArguments()
         {
-            base.BeginProcessing();
-
             // Ensure at least one valid contact SIP address was given
             if(!(ContactsSipAddress?.Count(c => !String.IsNullOrEmpty(c)) > 0))
             {
@@ -87,6 +85,7 @@ namespace SEFAUtilServer.SEFAUtilServerPowershell
         protected override void ProcessRecord()
         {
             base.ProcessRecord();
+            ValidateArguments();
 
             try
             {

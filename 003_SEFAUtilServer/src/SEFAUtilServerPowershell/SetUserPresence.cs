@@ -19,12 +19,10 @@ namespace SEFAUtilServer.SEFAUtilServerPowershell
         [Parameter(Mandatory = true, ValueFromPipelineByPropertyName = true)]
         public PresenceType Presence { get; set; }
 
-        protected override void BeginProcessing()
+        private void ValidateArguments()
         {
-            base.BeginProcessing();
-
-            // Unknown is rejected up front. Reset and the other values go to the service
-            // unchanged.
+            // Unknown is rejected once the record is bound, before the service call. Reset and
+            // the other values go to the service unchanged.
             if (Presence == PresenceType.Unknown)
                 throw new ArgumentException("Setting presence to Unknown is invalid. Please choose another presence.", nameof(Presence));
         }
@@ -37,6 +35,7 @@ namespace SEFAUtilServer.SEFAUtilServerPowershell
             try
             {
                 base.ProcessRecord();
+                ValidateArguments();
 
                 // Set Presence
                 Task setPresence = PSchannel?.SetPresence(SipAddress, Presence, Server);
