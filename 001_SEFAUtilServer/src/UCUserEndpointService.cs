@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
-using System.ServiceModel;
 using System.Threading.Tasks;
 
 namespace SEFAUtilServer
@@ -150,8 +149,7 @@ namespace SEFAUtilServer
             if(!host.AuthKey.IsFeatureValid())
             {
                 LoggingHelpers.LogToNLog(LogLevel.Warn, logger, "Refused an operation on {0}: {1}", new object[] { sipAddress, host.AuthKey.RegistrationErrorMessage });
-                var error = new UserEndpointNotCreatedError { SipAddress = sipAddress, Message = host.AuthKey.RegistrationErrorMessage };
-                throw new FaultException<UserEndpointNotCreatedError>(error, error.Message);
+                throw UcBotHostHelper.Fault<UserEndpointNotCreatedError>(sipAddress, host.AuthKey.RegistrationErrorMessage);
             }
             var userEndpoint = await UcBotHostHelper.EstablishUserEndpointAsync(host.Platform, sipAddress, server);
             try
