@@ -84,7 +84,7 @@ namespace SEFAUtilServer.Tests
 
         private static Process StartServer()
         {
-            string serverDll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../001_SEFAUtilServer/bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0/SEFAUtilServer.dll"));
+            string serverDll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../SEFAUtilServer/bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0/SEFAUtilServer.dll"));
             var server = Process.Start(new ProcessStartInfo("dotnet", $"\"{serverDll}\"") { WorkingDirectory = Path.GetDirectoryName(serverDll), RedirectStandardOutput = true });
             WaitForServer();
             return server;
