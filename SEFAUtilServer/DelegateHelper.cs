@@ -70,7 +70,7 @@ namespace SEFAUtilServer
         /// <param name="userEndpoint">monitored user endpoint </param>
         /// <param name="oldDelegates">delegates to be removed</param>
         /// <returns></returns>
-        public async Task RemoveDelegateToContainerMembership(UserEndpoint userEndpoint, System.Collections.Generic.IEnumerable<string> oldDelegates)
+        public async Task RemoveDelegateFromContainerMembership(UserEndpoint userEndpoint, System.Collections.Generic.IEnumerable<string> oldDelegates)
         {
             bool changed = false;
             string user = userEndpoint?.EndpointUri;
@@ -93,14 +93,13 @@ namespace SEFAUtilServer
         {
             LoggingHelpers.LogToNLog(LogLevel.Trace, logger, "      Start: {0}:{1}, {2}:{3}, {4}:{5}", new object[] { nameof(userEndpoint), userEndpoint?.EndpointUri, nameof(delegateUri), delegateUri, nameof(action), action});
             int version = 1;
-            var local = (LocalEndpoint)userEndpoint;
             for(int i = 0; i < 2; i++)
             {
                 try
                 {
                     string req = String.Format("<setDelegates xmlns=\"http://schemas.microsoft.com/2007/09/sip/delegate-management\" version=\"{0}\"> <delegate uri=\"{1}\" action=\"{2}\"/> </setDelegates>",
                         version, System.Security.SecurityElement.Escape(delegateUri), action);
-                    var setDelegate = new SipServiceRequest(local.InnerEndpoint, new ContentType("application/msrtc-setdelegate+xml"), Encoding.UTF8.GetBytes(req));
+                    var setDelegate = new SipServiceRequest(userEndpoint.InnerEndpoint, new ContentType("application/msrtc-setdelegate+xml"), Encoding.UTF8.GetBytes(req));
 
                     LoggingHelpers.LogToNLog(LogLevel.Trace, logger, "        Executing setDelegates Sip Request: try:{0} request:{1}", new object[] { i, req });
                     await setDelegate.ServiceAsync();

@@ -233,7 +233,7 @@ namespace SEFAUtilServer
                 await (i < added.Count ? delegateHelper.AddDelegate(userEndpoint, added[i]) : delegateHelper.RemoveDelegate(userEndpoint, removed[i - added.Count]));
             }
             await delegateHelper.AddDelegateToContainerMembership(userEndpoint, added);
-            await delegateHelper.RemoveDelegateToContainerMembership(userEndpoint, removed);
+            await delegateHelper.RemoveDelegateFromContainerMembership(userEndpoint, removed);
 
             await userEndpoint.LocalOwnerPresence.PublishPresenceAsync(new[] { new PresenceCategoryWithMetaData(0, 0, new CustomPresenceCategory("routing", rules.ToXml())) });
             await notifier.NotifyUserOfChange(userEndpoint, notice);
