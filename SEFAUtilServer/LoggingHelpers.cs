@@ -10,18 +10,18 @@ namespace SEFAUtilServer
         /// <summary>
         ///     Logs a message with the calling method's name as its source.
         /// </summary>
-        internal static void LogToNLog(LogLevel ll, Logger log, string message, object[] parameters = null, [CallerMemberName] string methodName = "")
+        internal static void LogToNLog(LogLevel logLevel, Logger log, string message, object[] parameters = null, [CallerMemberName] string methodName = "")
         {
-            LogToNLog(ll, log, null, message, parameters, methodName);
+            LogToNLog(logLevel, log, null, message, parameters, methodName);
         }
 
-        internal static void LogToNLog(LogLevel ll, Logger log, Exception ex, string message, object[] parameters = null, [CallerMemberName] string methodName = "")
+        internal static void LogToNLog(LogLevel logLevel, Logger log, Exception ex, string message, object[] parameters = null, [CallerMemberName] string methodName = "")
         {
             try
             {
-                if(log?.IsEnabled(ll) == true)
+                if(log?.IsEnabled(logLevel) == true)
                 {
-                    LogEventInfo logEvent = LogEventInfo.Create(ll, log.Name, log.Factory.DefaultCultureInfo, message, parameters);
+                    LogEventInfo logEvent = LogEventInfo.Create(logLevel, log.Name, log.Factory.DefaultCultureInfo, message, parameters);
                     logEvent.Properties["Source"] = methodName;
 
                     if(ex != null)

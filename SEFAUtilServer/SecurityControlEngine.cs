@@ -68,15 +68,15 @@ namespace SEFAUtilServer
         /// data for a given user or all other activities requiring 
         /// admin rights.
         /// </summary>
-        /// <param name="lsc"></param>
-        public void AddTestAdmins(List<SSAdminPermissions> lsc)
+        /// <param name="testAdmins"></param>
+        public void AddTestAdmins(List<SSAdminPermissions> testAdmins)
         {
-            if (lsc != null)
+            if (testAdmins != null)
             {
                 // Entries are added after those from the file. GetAdminPerms returns the first
                 // entry that matches, so an entry from the file wins over a test entry for the
                 // same admin.
-                SSPermissions = SSPermissions.AddRange(lsc);
+                SSPermissions = SSPermissions.AddRange(testAdmins);
             }
         }
 
@@ -216,7 +216,7 @@ namespace SEFAUtilServer
             logger.Trace("   Checking if " + Admin + " has any users listed.");
 
             //if they have no users assigned to them they are permitted to change any user
-            if(Users == null || Users?.Count == 0)
+            if(Users == null || Users.Count == 0)
             {
                 allowedPermission = true;
             }
@@ -259,7 +259,7 @@ namespace SEFAUtilServer
             logger.Trace("   Checking if " + Sip + " has any operations listed.");
 
             //if they have no operations assigned they are permitted to perform any operation
-            if (Operations == null || Operations?.Count == 0)
+            if (Operations == null || Operations.Count == 0)
             {
                 hasPermission = true;
             }
