@@ -3,7 +3,6 @@
 namespace SEFAUtilServer.SEFAUtilServerPowershell
 {
     using System;
-    using System.Collections.Generic;
     using System.Linq;
     using System.ServiceModel;
     using System.Management.Automation;
@@ -128,8 +127,7 @@ namespace SEFAUtilServer.SEFAUtilServerPowershell
             {
                 // Only the first flattened inner exception is rethrown, because throw leaves the
                 // loop.
-                IEnumerable<Exception> exceptions = agEx.Flatten().InnerExceptions;
-                foreach(Exception ex in exceptions)
+                foreach(Exception ex in agEx.Flatten().InnerExceptions)
                 {
                     throw ex;
                 }

@@ -31,9 +31,7 @@ namespace SEFAUtilServer.SEFAUtilServerPowershell
                 // After Wait returns without throwing, the task has completed.
                 if (userPresence.IsCompleted)
                 {
-                    UCPresence presence = userPresence.Result;
-
-                    WriteObject(presence);
+                    WriteObject(userPresence.Result);
                 }
             }
             catch(AggregateException agEx)
